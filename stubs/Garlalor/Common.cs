@@ -59,14 +59,10 @@ namespace Garlalor.Common.Sys
 	{
 	}
 
-	/// <summary>
-	/// The host starts a plug-in only where its licence has this feature; this stand-in has no licence system.
-	/// </summary>
-	[AttributeUsage(AttributeTargets.Class)]
+	// The host starts a plug-in only where its licence has this feature; this stand-in has no licence system.
 	public sealed class PluginFeatureFilterAttribute : Attribute
 	{
-		public PluginFeatureFilterAttribute(string feature) { this.Feature = feature; }
-		public string Feature { get; private set; }
+		public PluginFeatureFilterAttribute(string feature) { }
 	}
 
 	public static class AppInfo
@@ -101,11 +97,9 @@ namespace Garlalor.Common.Sys
 		public static void AddObjectAuto(string section, object obj) { Objects.Add(obj); }
 	}
 
-	[AttributeUsage(AttributeTargets.Property)]
 	public sealed class OptionsAttribute : Attribute
 	{
-		public OptionsAttribute(string category) { this.Category = category; }
-		public string Category { get; private set; }
+		public OptionsAttribute(string category) { }
 	}
 }
 
@@ -135,9 +129,7 @@ namespace Garlalor.Common.IO
 		string[] GetAssociatedFiles(string path);
 	}
 
-	/// <summary>
-	/// Reads the engine value encoding: a bool or an int is one float, a string its length, then one float per character.
-	/// </summary>
+	// The engine value encoding: a bool or an int is one float, a string its length, then one float per character.
 	public sealed class EngineValueReader
 	{
 		private readonly float[] data;
@@ -196,9 +188,6 @@ namespace Garlalor.Common.Deploying
 {
 	public enum DependencyStatus { ReceivingOnly }
 
-	/// <summary>
-	/// The files a document depends on; ForWatchers marks the collection that the host's file watchers use.
-	/// </summary>
 	public sealed class DependencyCollection
 	{
 		public bool ForWatchers { get; set; }

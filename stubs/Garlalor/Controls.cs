@@ -10,9 +10,7 @@ using Garlalor.Model.Modules.Base;
 
 namespace Garlalor.Controls.FlowControl.Model
 {
-	/// <summary>
-	/// The flow view calls OnClicked on a click of an enabled button, and OnRemoving when the node goes away.
-	/// </summary>
+	// The flow view calls OnClicked on a click of an enabled button, and OnRemoving when the node goes away.
 	public interface IFlowNodeButtonBinder
 	{
 		void OnClicked();
@@ -21,14 +19,8 @@ namespace Garlalor.Controls.FlowControl.Model
 
 	public sealed class FlowNodeButton
 	{
-		public FlowNodeButton(Image icon, string toolTip, Image checkedIcon, bool isCheckable, bool isChecked, bool isToggle)
-		{
-			this.Icon = icon;
-			this.ToolTip = toolTip;
-		}
+		public FlowNodeButton(Image icon, string toolTip, Image checkedIcon, bool isCheckable, bool isChecked, bool isToggle) { }
 
-		public Image Icon { get; private set; }
-		public string ToolTip { get; private set; }
 		public Image DisabledIcon { get; set; }
 		public bool IsClickOnUp { get; set; }
 		public bool Enabled { get; set; } = true;
@@ -74,9 +66,6 @@ namespace Garlalor.Composer.ArrangementDocuments
 
 namespace Garlalor.Controls.App
 {
-	/// <summary>
-	/// Shows each logged item whose Target is in Targets and whose Level is at least MinLevel, keeping the last MaxLines.
-	/// </summary>
 	public class AppDockedLogBox : ListBox
 	{
 		public AppDockedLogBox() { Logger.Logged += Add; }
@@ -93,12 +82,6 @@ namespace Garlalor.Controls.App
 			Items.Add(item.Text);
 			while (Items.Count > MaxLines) Items.RemoveAt(0);
 		}
-
-		protected override void Dispose(bool disposing)
-		{
-			Logger.Logged -= Add;
-			base.Dispose(disposing);
-		}
 	}
 }
 
@@ -110,9 +93,7 @@ namespace Garlalor.Controls.App.Actions
 
 		public PopupActionSet(object owner, object context) { }
 
-		/// <summary>
-		/// Shows the actions as the control's context menu at the mouse; groups that are no submenu are set apart by separators.
-		/// </summary>
+		// Groups that are no submenu are set apart by a separator.
 		public void ShowMenu(Control control, int offset, bool keyboard)
 		{
 			control.ContextMenuStrip = new ContextMenuStrip();
@@ -189,10 +170,6 @@ namespace Garlalor.Controls.Axi
 
 namespace Garlalor.Controls.Axi.Gui
 {
-	/// <summary>
-	/// The host creates views that carry this attribute by itself.
-	/// </summary>
-	[AttributeUsage(AttributeTargets.Class)]
 	public sealed class AutoCreateRestrictedViewAttribute : Attribute
 	{
 	}
@@ -200,9 +177,6 @@ namespace Garlalor.Controls.Axi.Gui
 
 namespace Garlalor.Controls.Axi.Docking
 {
-	/// <summary>
-	/// The panel that the host docks a view's Content in.
-	/// </summary>
 	public class AxiDockingPanel : Panel
 	{
 		public AxiDockingPanel(Garlalor.Controls.Axi.IView view)

@@ -38,9 +38,6 @@ namespace Garlalor.Model.Modules.Importers
 
 		protected virtual void HandleVersionChangeWhenNoAutoReimport(CompoundModule compound) { }
 
-		/// <summary>
-		/// Runs an importer of InstanceType on the compound and, unless it leaves all intact, applies what it added.
-		/// </summary>
 		public void Import(CompoundModule compound, string sourcePath)
 		{
 			CompoundIncrementalImporter importer = TypeUtils.CreateInstance<CompoundIncrementalImporter>(InstanceType);
@@ -53,9 +50,7 @@ namespace Garlalor.Model.Modules.Importers
 			compound.ImportVersion = Version;
 		}
 
-		/// <summary>
-		/// The host calls this when a document holding the compound opens.
-		/// </summary>
+		// The host calls this when a document holding the compound opens.
 		public void CheckVersion(CompoundModule compound)
 		{
 			if (compound.ImportVersion == Version) return;
@@ -64,9 +59,7 @@ namespace Garlalor.Model.Modules.Importers
 		}
 	}
 
-	/// <summary>
-	/// Collects the modules, pin values, exposions and connections of one import; modules are named by their ids.
-	/// </summary>
+	// Modules are named by their ids; what an import adds is applied to the compound when it ends.
 	public abstract class CompoundIncrementalImporter
 	{
 		private readonly List<ModuleBase> modules = new List<ModuleBase>();
@@ -123,9 +116,6 @@ namespace Garlalor.Composer.ArrangementCommands
 {
 	public static class ReimportCompoundCommand
 	{
-		/// <summary>
-		/// Reimports each compound with its importer type; a null sourcePath keeps each one's own.
-		/// </summary>
 		public static void Execute(CompoundModule[] compounds, string sourcePath, CompoundImportMode mode)
 		{
 			foreach (CompoundModule compound in compounds) {

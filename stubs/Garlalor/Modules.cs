@@ -46,9 +46,6 @@ namespace Garlalor.Model.Modules.Base
 		public PinInfo[] OutputPins;
 	}
 
-	/// <summary>
-	/// Knows the engine's module types that the Unreal plug-in adds.
-	/// </summary>
 	public sealed class ModuleTypeInfoManager
 	{
 		private static readonly Type[] SlotTypes = { typeof(PinVideoValue), typeof(PinBoolValue), typeof(PinTriggerValue), typeof(PinIntValue), typeof(PinScalarValue), typeof(PinVectorValue), typeof(PinColorValue), typeof(PinTransformationValue), typeof(PinStringValue) };
@@ -69,16 +66,14 @@ namespace Garlalor.Model.Modules.Base
 		private void Add(string name, IEnumerable<PinInfo> inputs, IEnumerable<PinInfo> outputs) { types.Add(new ModuleTypeInfo() { Name = name, InputPins = inputs.ToArray(), OutputPins = outputs.ToArray() }); }
 		private static PinInfo Pin(string name, Type type) { return new PinInfo() { Name = name, ValueType = type }; }
 
-		/// <summary>
-		/// Four slots of each value type in UnrealPinType order: Video1..Video4, Bool1..Bool4, and so on.
-		/// </summary>
+		// Four slots of each value type in UnrealPinType order: Video1..Video4, Bool1..Bool4, and so on.
 		private static IEnumerable<PinInfo> Slots() { return SlotTypes.SelectMany(t => Enumerable.Range(1, 4).Select(i => Pin(t.Name.Substring(3, t.Name.Length - 8) + i, t))); }
 	}
 
 	public sealed class InputPin
 	{
-		public PinInfo Info { get; set; }
-		public PinValue Value { get; set; }
+		public PinInfo Info;
+		public PinValue Value;
 	}
 
 	public class ModuleBase
@@ -114,9 +109,6 @@ namespace Garlalor.Model.Modules.Base
 		public string ImportSourcePath { get; set; }
 		public int ImportVersion { get; set; }
 
-		/// <summary>
-		/// The outermost enclosing compound that is not content-locked, or this one.
-		/// </summary>
 		public CompoundModule OutmostNonLocked
 		{
 			get {
