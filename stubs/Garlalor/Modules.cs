@@ -180,8 +180,6 @@ namespace Garlalor.Model.Modules.PinTypes
 		}
 
 		public virtual void FromString(string text) { InnerValue = text; }
-
-		protected static float[] Numbers(string text) { return text.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(n => float.Parse(n, CultureInfo.InvariantCulture)).ToArray(); }
 	}
 
 	public class PinVideoValue : PinValue { }
@@ -209,18 +207,12 @@ namespace Garlalor.Model.Modules.PinTypes
 
 	public class PinVectorValue : PinValue
 	{
-		public override void FromString(string text) { InnerValue = Numbers(text); }
+		public override void FromString(string text) { InnerValue = text.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries).Select(n => float.Parse(n, CultureInfo.InvariantCulture)).ToArray(); }
 	}
 
-	public class PinColorValue : PinValue
-	{
-		public override void FromString(string text) { InnerValue = Numbers(text); }
-	}
+	public class PinColorValue : PinVectorValue { }
 
-	public class PinTransformationValue : PinValue
-	{
-		public override void FromString(string text) { InnerValue = Numbers(text); }
-	}
+	public class PinTransformationValue : PinVectorValue { }
 
 	public class PinStringValue : PinValue
 	{

@@ -14,7 +14,7 @@ namespace Garlalor.Plugins.Unreal.Tests
 		[Fact]
 		public void TheFileTypeListsConfigContentAndCookedWhereItExists()
 		{
-			IFileType type = (IFileType)Host.ImporterType();
+			IFileType type = Host.Create<IFileType>("Importers.UnrealProjectImporterType");
 			string dir = Host.NewFolder(), path = Path.Combine(dir, "Game.uproject");
 			Assert.Equal(new object[] { "uproject", "Imports an Unreal Engine project", true }, new object[] { type.FileExtensions.Single(), type.DisplayName, Singleton<FileManager>.Instance.WatchedExtensions.Contains("xpindata") });
 			Assert.Equal(new[] { dir + "\\Config", dir + "\\Content" }, type.GetAssociatedFiles(path));

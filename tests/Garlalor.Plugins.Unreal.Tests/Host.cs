@@ -8,52 +8,37 @@ using Garlalor.Model.Modules.Importers;
 
 namespace Garlalor.Plugins.Unreal.Tests
 {
-	/// <summary>
-	/// Does the host's part: starts the plug-in behind its licence check and imports as the host does.
-	/// </summary>
+	// Does the host's part: starts the plug-in behind its licence check and imports as the host does.
 	static class Host
 	{
-		public static readonly Assembly Plugin = typeof(Views.UnrealLogView).Assembly;
-
 		public static string NewFolder() { return Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName; }
 
-		/// <summary>
-		/// The host calls PluginStartup once its licence check for the "Unreal" feature has passed; the stand-in has none.
-		/// </summary>
-		public static void StartPlugin() { Plugin.GetType("Garlalor.Plugins.Unreal.ComponentInfo").GetMethod("PluginStartup", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null); }
+		// The host calls PluginStartup once its licence check for the "Unreal" feature has passed; the stand-in has none.
+		public static void StartPlugin() { Plugin("ComponentInfo").GetMethod("PluginStartup", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null); }
 
-		/// <summary>
-		/// Starts the plug-in on a new Unreal plug-in folder holding ResyncData.txt, one pin a line; returns the folder.
-		/// </summary>
+		// Starts the plug-in on a new Unreal plug-in folder holding ResyncData.txt, one pin a line; returns the folder.
 		public static string Start(params string[] pins)
 		{
 			string folder = NewFolder(), file = Path.Combine(AppInfo.BinDirectory, "__UnrealPluginDir.txt");
 			WritePins(folder, pins);
 			File.WriteAllText(file, folder);
-			try {
-				StartPlugin();
-			}
-			finally {
-				File.Delete(file);
-			}
+			StartPlugin();
+			File.Delete(file);
 			return folder;
 		}
 
 		public static void WritePins(string folder, params string[] pins) { File.WriteAllLines(Path.Combine(folder, "ResyncData.txt"), pins); }
 
-		public static T Create<T>(string name) { return (T)Activator.CreateInstance(Plugin.GetType("Garlalor.Plugins.Unreal." + name), true); }
+		public static T Create<T>(string name) { return (T)Activator.CreateInstance(Plugin(name), true); }
+		private static Type Plugin(string name) { return typeof(Views.UnrealLogView).Assembly.GetType("Garlalor.Plugins.Unreal." + name); }
 
-		public static CompoundIncrementalImporterType ImporterType() { return Create<CompoundIncrementalImporterType>("Importers.UnrealProjectImporterType"); }
-
-		/// <summary>
-		/// Imports a new Game.uproject into a new compound of a Compound arrangement.
-		/// </summary>
-		public static CompoundModule Import(CompoundIncrementalImporterType type = null)
+		// Imports a new Game.uproject into a new compound of a Compound arrangement.
+		public static CompoundModule Import()
 		{
 			string path = Path.Combine(NewFolder(), "Game.uproject");
 			File.WriteAllText(path, "{}");
 			CompoundModule compound = new CompoundModule() { Arrangement = new Arrangement() { Type = new ArrangementType() { Name = "Compound" } } };
-			(type ?? ImporterType()).Import(compound, path);
+			Create<CompoundIncrementalImporterType>("Importers.UnrealProjectImporterType").Import(compound, path);
 			return compound;
 		}
 

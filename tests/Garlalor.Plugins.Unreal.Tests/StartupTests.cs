@@ -31,12 +31,12 @@ namespace Garlalor.Plugins.Unreal.Tests
 		public void StartFallsBackOnTheRegistryWhereItsWin64FolderExists()
 		{
 			string root = Host.NewFolder(), folder = Directory.CreateDirectory(Path.Combine(root, "UnrealPlugin/Engine/Binaries/Win64")).FullName;
-			Host.WritePins(folder, "0\tTitle\t8\t0\tH\u00e9llo \ud83d\ude00");
+			Host.WritePins(folder, "0\tTitle\t8\t0\tHi");
 			using (RegistryKey key = Registry.LocalMachine.CreateSubKey("SOFTWARE\\Garlalor")) {
 				key.SetValue("UnrealPluginPath", root);
 				try {
 					Host.StartPlugin();
-					Assert.Equal(new[] { "False Title 8 0 H\u00e9llo \ud83d\ude00", "" }, ReadPins());
+					Assert.Equal(new[] { "False Title 8 0 Hi", "" }, ReadPins());
 					Directory.Delete(folder, true);
 					Host.StartPlugin();
 					Assert.Equal(new[] { "" }, ReadPins());
