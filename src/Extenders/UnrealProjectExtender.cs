@@ -25,7 +25,7 @@ namespace Garlalor.Plugins.Unreal.Extenders
 		{
 			imgDesync = ImageUtils.GetMetafile(Properties.Resources.Desync, 1f);
 			this.Actions = new IModuleExtenderAction[] {
-				new ModuleExtenderAction("Resynchronize Pins", ResynchronizePins, module => (bool)GetDesyncPin((CompoundModule)module).Value.InnerValue),
+				new ModuleExtenderAction("Resynchronize Pins", ResynchronizePins, module => (bool)GetDesyncPin(module).Value.InnerValue),
 			};
 		}
 
@@ -88,9 +88,8 @@ namespace Garlalor.Plugins.Unreal.Extenders
 
 		public override void AddFlowNodeButtons(FlowNode flowNode)
 		{
-			ModuleBase module = (ModuleBase)flowNode.Tag;
 			FlowNodeButton button = new FlowNodeButton(imgDesync, "Resynchronize Pins", null, false, false, false) { DisabledIcon = Properties.Resources.empty, IsClickOnUp = true };
-			button.Binder = new DesyncButtonBinder(button, (CompoundModule)module);
+			button.Binder = new DesyncButtonBinder(button, (CompoundModule)flowNode.Tag);
 			flowNode.Buttons.Add(button);
 		}
 
