@@ -79,10 +79,7 @@ namespace Garlalor.Plugins.Unreal.Views
 			PopupActionGroup levelGrp = new PopupActionGroup(actions, "LevelGrp", null);
 			PopupActionGroup grp = new PopupActionGroup(actions, "Level", null, levelGrp) { IsSubMenu = true };
 			foreach (LogLevel level in Enum.GetValues(typeof(LogLevel))) {
-				// Copies the loop variable so each lambda sets its own level rather than sharing
-				// one captured variable.
-				LogLevel aLevel = level;
-				new PopupAction(actions, level.ToString(), NameUtils.Slice(level.ToString()), s => { this.Level = aLevel; }, grp).Checked = this.Level == aLevel;
+				new PopupAction(actions, level.ToString(), NameUtils.Slice(level.ToString()), s => { this.Level = level; }, grp).Checked = this.Level == level;
 			}
 
 			actions.ShowMenu(logBox, 2, false);
