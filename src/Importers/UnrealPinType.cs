@@ -2,8 +2,9 @@ using System;
 
 namespace Garlalor.Plugins.Unreal.Importers
 {
-    // Summary:
-    //     Defines the types of the importing pins.
+    /// <summary>
+    /// Defines the types of the importing pins.
+    /// </summary>
     public enum UnrealPinType
     {
         /// <summary>
